@@ -1,0 +1,36 @@
+using System.ServiceModel;
+using ProjectSandGame.Connections;
+using ProjectSandGame.Controls;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using ProjectSandLibrary;
+using ProjectSandLibrary.Controls;
+using ProjectSandLibrary.Extensions;
+using ConnectionHost = ProjectSandGame.Connections.Host;
+using ProjectSandLibrary.Connections;
+
+namespace ProjectSandGame {
+    /// <summary>
+    /// Callers check IsJoining and then read ChosenHost from the listed Hosts.
+    /// </summary>
+    public interface IJoniGameMenuState : IGameState {
+        /// <summary>
+        /// Has the host selected a host to join into a game
+        /// </summary>
+        bool IsJoining { get; }
+        /// <summary>
+        /// Hosts holds the matches that can be joined from this menu.
+        /// </summary>
+        ConnectionHost[] Hosts { get; }
+        /// <summary>
+        /// What was selected for the host
+        /// </summary>
+        ConnectionHost ChosenHost { get; }
+
+        /// <summary>
+        /// Sets up where this state will be shown
+        /// </summary>
+        /// <param name="position">Visual location</param>
+        void SetValues(Vector2 position);
+    }
+}

@@ -1,0 +1,29 @@
+using Microsoft.Xna.Framework;
+using ProjectSandGame.Units;
+using Microsoft.Xna.Framework.Graphics;
+using ProjectSandLibrary;
+using ProjectSandGame.Controls;
+using System.ServiceModel;
+using ProjectSandGame.Connections;
+using ProjectSandLibrary.Layers;
+using System.Collections.Generic;
+#region Added for Input Handling
+using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Input;
+using ProjectSandLibrary.Controls;
+using FarseerPhysics.DebugViews;
+#endregion
+
+namespace ProjectSandGame {
+    public interface IRendererState : IGameState {
+        /// <summary>
+        /// isHost tells the renderer whether this player runs the match or joined one.
+        /// </summary>
+        void SetValues(string arenaName, bool isHost);
+        bool GameHasStarted { get; }
+        /// <summary>
+        /// The list holds the player units of the running match.
+        /// </summary>
+        List<PlayerUnit> Units { get; }
+    }
+}
