@@ -159,7 +159,7 @@ namespace ProjectSandGame
 
             controls[6] = new PictureBox(Game, new Vector2(0.017f, 0.15f), new Vector2(0.13f, 0.169f), game.Content.Load<Texture2D>(@"Models\StaticModels\" + BaseArena.ArenaNames[0] + "\\" + BaseArena.ArenaNames[0] + "Poster"));
 
-            string infoFile = base.Game.Content.RootDirectory + @"\Models\StaticModels\" + BaseArena.ArenaNames[0] + @"\" + BaseArena.ArenaNames[0] + "Info.ainfo";
+            string infoFile = base.Game.Content.RootDirectory + "/Models/StaticModels/" + BaseArena.ArenaNames[0] + "/" + BaseArena.ArenaNames[0] + "Info.ainfo";
             System.IO.StreamReader reader = new System.IO.StreamReader(infoFile);
             string info = reader.ReadToEnd();
             reader.Close();
@@ -231,7 +231,7 @@ namespace ProjectSandGame
                         arenaButton.text = SelectedArena = arenaNames[ourGame.DropdownMenuState.LastSelectedIndex];
                         controls[6].Colormap = ourGame.arenaPosters[arenaNames[ourGame.DropdownMenuState.LastSelectedIndex]];
 
-                        string infoFile = base.Game.Content.RootDirectory + @"\Models\StaticModels\" + arenaNames[ourGame.DropdownMenuState.LastSelectedIndex] + @"\" + arenaNames[ourGame.DropdownMenuState.LastSelectedIndex] + "Info.ainfo";
+                        string infoFile = base.Game.Content.RootDirectory + "/Models/StaticModels/" + arenaNames[ourGame.DropdownMenuState.LastSelectedIndex] + "/" + arenaNames[ourGame.DropdownMenuState.LastSelectedIndex] + "Info.ainfo";
                         System.IO.StreamReader reader = new System.IO.StreamReader(infoFile);
                         string info = reader.ReadToEnd();
                         reader.Close();

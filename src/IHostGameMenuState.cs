@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using ProjectSandGame.Controls;
 using ProjectSandLibrary;
 using ProjectSandLibrary.Controls;
-using ProjectSandLibrary.Extensions;
 
 namespace ProjectSandGame {
     /// <summary>

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectSandLibrary;
 using ProjectSandLibrary.Controls;
-using ProjectSandLibrary.Extensions;
 using ConnectionHost = ProjectSandGame.Connections.Host;
-using ProjectSandLibrary.Connections;
 
 namespace ProjectSandGame {
     /// <summary>

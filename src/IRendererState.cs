@@ -5,13 +5,11 @@ using ProjectSandLibrary;
 using ProjectSandGame.Controls;
 using System.ServiceModel;
 using ProjectSandGame.Connections;
-using ProjectSandLibrary.Layers;
 using System.Collections.Generic;
 #region Added for Input Handling
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 using ProjectSandLibrary.Controls;
-using FarseerPhysics.DebugViews;
 #endregion
 
 namespace ProjectSandGame {

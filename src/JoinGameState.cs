@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using ProjectSandGame.Controls;
 using ProjectSandLibrary.Controls;
 using ProjectSandGame.Arenas;
-using ProjectSandGame.Networking;
-using ProjectSandLibrary.Communication;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using ProjectSandLibrary;
@@ -15,13 +13,6 @@ using ProjectSandGame.Connections;
 
 namespace ProjectSandGame
 {
-    public interface IJoniGameMenuState
-    {
-        Host[] Hosts { get; }
-        Host ChosenHost { get; }
-        bool IsJoining { get; }
-    }
-
     public sealed class JoinGameMenuState : BaseGameState, IJoniGameMenuState
     {
         private Host[] hosts;

@@ -146,7 +146,7 @@ namespace ProjectSandGame
             #region loading all stuff
 
             //gui textures
-            string[] guiTextureFileNames = System.IO.Directory.GetFiles(Content.RootDirectory + "\\Textures\\GUI");
+            string[] guiTextureFileNames = System.IO.Directory.GetFiles(System.IO.Path.Combine(Content.RootDirectory, "Textures", "GUI"));
             for (int i = 0; i < guiTextureFileNames.Length; i++)
             {
                 string newFileName = guiTextureFileNames[i];
@@ -154,7 +154,7 @@ namespace ProjectSandGame
                 // key "BigPanel", the name the controls use; a file without ".xnb" makes IndexOf
                 // return -1 and Remove throws.
                 newFileName = newFileName.Remove(guiTextureFileNames[i].IndexOf(".xnb"));
-                newFileName = newFileName.Remove(0, guiTextureFileNames[i].LastIndexOf("\\") + 1);
+                newFileName = newFileName.Remove(0, guiTextureFileNames[i].LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
                 guiTextures.Add(newFileName, Content.Load<Texture2D>("Textures\\GUI\\" + newFileName));
             }
 

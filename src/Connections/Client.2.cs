@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using ProjectSandLibrary.PhysicsObjects;
 using ProjectSandLibrary;
 using JigLibX.Collision;
-using ProjectSandLibrary.Units;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace ProjectSandGame.Connections

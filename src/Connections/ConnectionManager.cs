@@ -3,8 +3,6 @@ using System.Linq;
 
 using System.Net.PeerToPeer;
 using System.ServiceModel;
-using System.Net.PeerToPeer.Collaboration;
-using System.ServiceModel.Description;
 using System.IO;
 
 using System.Net;

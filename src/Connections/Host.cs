@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Net.PeerToPeer;
 using System.ServiceModel;
-using System.Net.PeerToPeer.Collaboration;
-using System.ServiceModel.Description;
 
 
 namespace ProjectSandGame.Connections

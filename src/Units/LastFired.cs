@@ -1,10 +1,7 @@
 using Microsoft.Xna.Framework;
 using ProjectSandLibrary;
 using ProjectSandGame.Projectiles;
-using FarseerPhysics.Factories;
-using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectSandLibrary.Extensions;
 
 namespace ProjectSandGame.Units {
     /// <summary>

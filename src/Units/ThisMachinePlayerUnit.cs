@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ProjectSandLibrary.Units;
 using ProjectSandLibrary;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -8,8 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using JigLibX.Physics;
 using JigLibX.Collision;
 using ProjectSandLibrary.PhysicsObjects;
-using ProjectSandLibrary.Scene.Managers;
-using ProjectSandLibrary.Physics_Extra;
 using JigLibX.Geometry;
 
 namespace ProjectSandGame.Units

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using ProjectSandLibrary;
+using ProjectSandLibrary.Controls;
+using ProjectSandLibrary.Essentials;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ProjectSandGame.Tests
+{
+    /// <summary>
+    /// Starts the game as Program does (under Xvfb) and steps it frame by frame, feeding the input
+    /// handler the keyboard and mouse states a test sets.
+    /// </summary>
+    public sealed class Driver : IDisposable
+    {
+        public readonly ProjectSandGame Game;
+        public readonly InputHandler Input;
+        private Keys[] keys = new Keys[0];
+        private int mouseX, mouseY, wheel;
+        private ButtonState left = ButtonState.Released;
+        private TimeSpan total;
+
+        public Driver(bool keepSettings = false)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (!keepSettings && File.Exists(Settings.FileName))
+                File.Delete(Settings.FileName);
+            Game = new ProjectSandGame();
+            Game.IsFixedTimeStep = false;
+            Game.RunOneFrame();
+            Input = Game.Components.OfType<InputHandler>().Single();
+            Game.Components.Remove(Input);
+            Frames(2);
+        }
+
+        public GameStateManager Manager
+        {
+            get { return (GameStateManager)typeof(ProjectSandGame).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game); }
+        }
+
+        public static Control[] Controls(GameState state)
+        {
+            return (Control[])typeof(GameState).GetField("controls", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(state);
+        }
+
+        /// <summary>
+        /// Runs n frames with the input as it stands.
+        /// </summary>
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                TimeSpan step = TimeSpan.FromSeconds(1 / 60.0);
+                total += step;
+                Input.Update(new GameTime(total, step), new KeyboardState(keys),
+                    new MouseState(mouseX, mouseY, wheel, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+                Game.RunOneFrame();
+            }
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds; false when it never does.
+        /// </summary>
+        public bool Until(Func<bool> condition, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+                Frames(1);
+            return condition();
+        }
+
+        public void Hold(params Keys[] held) { keys = keys.Union(held).ToArray(); }
+
+        public void Release(params Keys[] released) { keys = keys.Except(released).ToArray(); }
+
+        /// <summary>
+        /// Presses the keys for one frame and releases them for the next.
+        /// </summary>
+        public void Tap(params Keys[] tapped)
+        {
+            Hold(tapped);
+            Frames(1);
+            Release(tapped);
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Types plain lower-case letters, digits and spaces one key at a time.
+        /// </summary>
+        public void Type(string text)
+        {
+            foreach (char c in text)
+                Tap(c == ' ' ? Keys.Space : char.IsDigit(c) ? Keys.D0 + (c - '0') : Keys.A + (char.ToUpper(c) - 'A'));
+        }
+
+        public void MouseTo(int x, int y) { mouseX = x; mouseY = y; }
+
+        public void MouseTo(Control control) { MouseTo(control.TempSpace.Center.X, control.TempSpace.Center.Y); }
+
+        public void Wheel(int delta) { wheel += delta; }
+
+        public void Press() { left = ButtonState.Pressed; Frames(1); }
+
+        public void Lift() { left = ButtonState.Released; Frames(1); }
+
+        /// <summary>
+        /// Presses over the control (or the point) for one frame and releases the next.
+        /// </summary>
+        public void Click(Control control) { MouseTo(control); Frames(1); Press(); Lift(); }
+
+        public void Click(int x, int y) { MouseTo(x, y); Frames(1); Press(); Lift(); }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}
