@@ -357,9 +357,14 @@ namespace ProjectSandGame
 
         private void OnFirstClicked(object sender, EventArgs e)
         {
-            // Cell n on the current page maps to hosts[n + (currentPage - 1) * 4]. This handler,
-            // unlike the other three, also sends the join request before closing.
-            ChosenHost = hosts[((currentPage - 1) * 4)];
+            JoinCell(0);
+        }
+
+        private void JoinCell(int cell)
+        {
+            // Cell n on the current page maps to hosts[n + (currentPage - 1) * 4]. Every cell's
+            // handler comes here, so each sends the join request before closing.
+            ChosenHost = hosts[cell + ((currentPage - 1) * 4)];
             Client clientData = Client.CreateNew(ourGame.ConnectMenuState.GetUser(),
                 string.Format("net.p2p://{0}:{1}/ProjectSandSevice", ourGame.ConnectionManager.MyPeerName.PeerHostName,
                 ConnectionManager.MyFreePort));
@@ -372,23 +377,17 @@ namespace ProjectSandGame
         private void OnSecondClicked(object sender, EventArgs e)
         {
             // Same mapping as the first cell, offset by one.
-            ChosenHost = hosts[1 + (currentPage - 1) * 4];
-            isJoining = true;
-            CloseState();
+            JoinCell(1);
         }
 
         private void OnThirdClicked(object sender, EventArgs e)
         {
-            ChosenHost = hosts[2 + (currentPage - 1) * 4];
-            isJoining = true;
-            CloseState();
+            JoinCell(2);
         }
 
         private void OnFourthClicked(object sender, EventArgs e)
         {
-            ChosenHost = hosts[3 + (currentPage - 1) * 4];
-            isJoining = true;
-            CloseState();
+            JoinCell(3);
         }
 
         private void PopulateCells()

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using ProjectSandLibrary;
+using ProjectSandLibrary.Controls;
 using ProjectSandGame.Controls;
 #endregion
 

@@ -6,6 +6,7 @@ using ProjectSandLibrary.Controls.RenderControl.Billboards;
 using ProjectSandLibrary.Essentials;
 using ProjectSandLibrary.Models;
 using ProjectSandLibrary.PhysicsObjects;
+using ProjectSandGame.Projectiles;
 
 namespace ProjectSandGame.Units
 {

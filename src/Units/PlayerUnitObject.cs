@@ -6,6 +6,7 @@ using JigLibX.Geometry;
 using ProjectSandLibrary.PhysicsObjects;
 using JigLibX.Collision;
 using JigLibX.Math;
+using PrimitiveType = JigLibX.Geometry.PrimitiveType;
 
 namespace ProjectSandGame.Units
 {

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using JigLibX.Physics;
 using JigLibX.Collision;
 using ProjectSandLibrary.PhysicsObjects;
+using ProjectSandGame.Projectiles;
 using JigLibX.Geometry;
 
 namespace ProjectSandGame.Units
