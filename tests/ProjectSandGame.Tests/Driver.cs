@@ -25,6 +25,8 @@ namespace ProjectSandGame.Tests
         private int mouseX, mouseY, wheel;
         private ButtonState left = ButtonState.Released;
         private TimeSpan total;
+        private static readonly MethodInfo threadingRun = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+            .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
 
         public Driver(bool keepSettings = false)
         {
@@ -36,6 +38,7 @@ namespace ProjectSandGame.Tests
             Game.RunOneFrame();
             Input = Game.Components.OfType<InputHandler>().Single();
             Game.Components.Remove(Input);
+            MouseTo(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
             Frames(2);
         }
 
@@ -61,6 +64,8 @@ namespace ProjectSandGame.Tests
                 Input.Update(new GameTime(total, step), new KeyboardState(keys),
                     new MouseState(mouseX, mouseY, wheel, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
                 Game.RunOneFrame();
+                // Run's loop also runs what the loader thread queued for the game thread.
+                threadingRun.Invoke(null, null);
             }
         }
 
