@@ -25,6 +25,7 @@ namespace ProjectSandGame.Tests
         private int mouseX, mouseY, wheel;
         private ButtonState left = ButtonState.Released;
         private TimeSpan total;
+        private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         private static readonly MethodInfo threadingRun = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
             .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
 
@@ -59,6 +60,9 @@ namespace ProjectSandGame.Tests
         {
             for (int i = 0; i < n; i++)
             {
+                // At most 60 frames a second, so the game's own clock moves as the fed input's.
+                System.Threading.Thread.Sleep(Math.Max(0, 16 - (int)clock.ElapsedMilliseconds));
+                clock.Restart();
                 TimeSpan step = TimeSpan.FromSeconds(1 / 60.0);
                 total += step;
                 Input.Update(new GameTime(total, step), new KeyboardState(keys),
