@@ -124,6 +124,55 @@ namespace ProjectSandGame.Tests
 
         public void Click(int x, int y) { MouseTo(x, y); Frames(1); Press(); Lift(); }
 
+        /// <summary>
+        /// The state's fade, 0 to 1.
+        /// </summary>
+        public static float Fade(GameState state)
+        {
+            object fade = typeof(GameState).GetProperty("AnimationProperties", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(state);
+            return ((AnimationProperties)fade).AnimationFraction;
+        }
+
+        /// <summary>
+        /// Waits until the state is on top and faded in, plus a frame: the main menu places its
+        /// controls from the fade before advancing it.
+        /// </summary>
+        public void Settle(IGameState state)
+        {
+            Assert.True(Until(() => Manager.State == state.Value && Fade(state.Value) == 1));
+            Frames(1);
+        }
+
+        /// <summary>
+        /// Connects as "host", hosts the first arena as a user does, and waits until the match is
+        /// loaded and its view faded in, with the mouse at the window centre.
+        /// </summary>
+        public void HostMatch()
+        {
+            Control[] main = Controls(Game.MainMenuState.Value);
+            Settle(Game.MainMenuState);
+            Click(main[0]);
+            Settle(Game.ConnectMenuState);
+            Click(Controls(Game.ConnectMenuState.Value)[2]);
+            Type("host");
+            Click(Controls(Game.ConnectMenuState.Value)[6]);
+            Settle(Game.MainMenuState);
+            Click(main[1]);
+            Settle(Game.DropdownMenuState);
+            Tap(Keys.Down);
+            Tap(Keys.Down);
+            Tap(Keys.Enter);
+            Settle(Game.MainMenuState);
+            Click(main[2]);
+            Settle(Game.HostGameMenuState);
+            Click(Controls(Game.HostGameMenuState.Value)[5]);
+            MouseTo(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
+            GameState renderer = Game.RendererState.Value;
+            Assert.True(Until(() => Manager.State == renderer && Controls(renderer)[0].Opacity == 1, 1200));
+            var loader = (System.Threading.Thread)renderer.GetType().GetField("loader", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(renderer);
+            Assert.False(loader.IsAlive);
+        }
+
         public void Dispose()
         {
             Game.Dispose();
