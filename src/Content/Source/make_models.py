@@ -7,7 +7,7 @@ OBJ files get one `o mesh_...` object per mesh (the object name becomes the mesh
 their normal points to (the importer flips them to XNA's clockwise front faces).
 ReactorSpawnPoints is Collada, because each spawn point is read from its mesh's bone transform
 and OBJ has no node transforms.
-World: the Reactor room is x, z in [-10, 10], y in [-1, 7]; -Z is forward for the player unit.
+World: the Reactor room is x, z in [-10, 10], y in [-1, 7]; +Z is forward for the player unit.
 """
 import math
 import os
@@ -241,7 +241,7 @@ def player_unit():
     ball = Mesh("mesh_Ball", "Ball")
     sphere(ball, 0.115, 16, 10)
     lens = Mesh("mesh_Lens", "Lens")
-    disc(lens, (0.0, 0.14, -0.102), 0.035, 12, -1)
+    disc(lens, (0.0, 0.14, 0.102), 0.035, 12, 1)
     write_obj("Models/PlayerUnit.obj", [body, ball, lens], {
         "Body": (0.7, 0.72, 0.78), "Ball": (0.3, 0.34, 0.42), "Lens": (0.2, 0.6, 1.0)})
 
