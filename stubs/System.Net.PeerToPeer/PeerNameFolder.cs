@@ -20,17 +20,13 @@ namespace System.Net.PeerToPeer
     }
 
     /// <summary>
-    /// The shared folder: $PROJECTSAND_PEERNAME_FOLDER, else &lt;temp&gt;/ProjectSandPeerNames.
+    /// The shared folder, &lt;temp&gt;/ProjectSandPeerNames.
     /// </summary>
     internal static class PeerNameFolder
     {
         public static string Path
         {
-            get
-            {
-                string folder = Environment.GetEnvironmentVariable("PROJECTSAND_PEERNAME_FOLDER");
-                return string.IsNullOrEmpty(folder) ? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ProjectSandPeerNames") : folder;
-            }
+            get { return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ProjectSandPeerNames"); }
         }
 
         /// <summary>
