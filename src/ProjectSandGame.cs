@@ -150,7 +150,7 @@ namespace ProjectSandGame
             for (int i = 0; i < guiTextureFileNames.Length; i++)
             {
                 string newFileName = guiTextureFileNames[i];
-                // Strips ".xnb" and the directory, so "Content\Textures\GUI\BigPanel.xnb" becomes
+                // Strips ".xnb" and the directory, so "Content/Textures/GUI/BigPanel.xnb" becomes
                 // key "BigPanel", the name the controls use; a file without ".xnb" makes IndexOf
                 // return -1 and Remove throws.
                 newFileName = newFileName.Remove(guiTextureFileNames[i].IndexOf(".xnb"));
