@@ -97,5 +97,29 @@ namespace ProjectSandLibrary.PhysicsObjects
         /// Draws the object with BasicEffects into the render target that is set.
         /// </summary>
         public abstract void Draw();
+
+        /// <summary>
+        /// Draws the sphere model lit, placed by world, glowing with the emissive colour; the
+        /// model's effects are shared, so the glow is taken off again afterwards.
+        /// </summary>
+        protected void DrawSphere(Matrix world, Vector3 emissive)
+        {
+            Matrix[] transforms = new Matrix[sphereModel.Bones.Count];
+            sphereModel.CopyAbsoluteBoneTransformsTo(transforms);
+            foreach (ModelMesh mesh in sphereModel.Meshes)
+            {
+                foreach (BasicEffect effect in mesh.Effects)
+                {
+                    effect.EnableDefaultLighting();
+                    effect.EmissiveColor = emissive;
+                    effect.World = transforms[mesh.ParentBone.Index] * world;
+                    effect.View = camera.View;
+                    effect.Projection = camera.Projection;
+                }
+                mesh.Draw();
+                foreach (BasicEffect effect in mesh.Effects)
+                    effect.EmissiveColor = Vector3.Zero;
+            }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using JigLibX.Physics;
 using JigLibX.Collision;
 using JigLibX.Geometry;
@@ -28,20 +27,7 @@ namespace ProjectSandLibrary.PhysicsObjects
         /// </summary>
         public override void Draw()
         {
-            Matrix[] transforms = new Matrix[sphereModel.Bones.Count];
-            sphereModel.CopyAbsoluteBoneTransformsTo(transforms);
-            foreach (ModelMesh mesh in sphereModel.Meshes)
-            {
-                foreach (BasicEffect effect in mesh.Effects)
-                {
-                    effect.EnableDefaultLighting();
-                    effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(Scale) *
-                        _body.Orientation * Matrix.CreateTranslation(_body.Position);
-                    effect.View = camera.View;
-                    effect.Projection = camera.Projection;
-                }
-                mesh.Draw();
-            }
+            DrawSphere(Matrix.CreateScale(Scale) * _body.Orientation * Matrix.CreateTranslation(_body.Position), Vector3.Zero);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using JigLibX.Physics;
 using JigLibX.Collision;
 using JigLibX.Geometry;
@@ -93,24 +92,7 @@ namespace ProjectSandGame.Projectiles
         /// </summary>
         public override void Draw()
         {
-            Matrix[] transforms = new Matrix[sphereModel.Bones.Count];
-            sphereModel.CopyAbsoluteBoneTransformsTo(transforms);
-            foreach (ModelMesh mesh in sphereModel.Meshes)
-            {
-                foreach (BasicEffect effect in mesh.Effects)
-                {
-                    effect.EnableDefaultLighting();
-                    effect.EmissiveColor = new Vector3(0.3f, 0.5f, 1f);
-                    effect.World = transforms[mesh.ParentBone.Index] * Matrix.CreateScale(radius * 3) *
-                        Matrix.CreateTranslation(_body.Position);
-                    effect.View = camera.View;
-                    effect.Projection = camera.Projection;
-                }
-                mesh.Draw();
-                // The sphere model's effects are shared with the other objects drawn with it.
-                foreach (BasicEffect effect in mesh.Effects)
-                    effect.EmissiveColor = Vector3.Zero;
-            }
+            DrawSphere(Matrix.CreateScale(radius * 3) * Matrix.CreateTranslation(_body.Position), new Vector3(0.3f, 0.5f, 1f));
         }
 
         /// <summary>
