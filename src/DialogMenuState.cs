@@ -63,20 +63,25 @@ namespace ProjectSandGame
             int temp = 0;
             string tempString = "";
 
-            // Breaks at the last space seen once the measured width, scaled by textSize, passes
-            // maxLength. With no space yet, temp is 0 and the break goes at the start. Each insert
-            // shifts later characters by one, so the loop index and temp point one character
-            // earlier in the grown string.
+            // Breaks after the line's last space once the measured width, scaled by textSize,
+            // passes maxLength; a line with no space breaks before the character that overflowed.
+            // A newline in the message starts a new line too. The characters moved to the new line
+            // start its measure, and the loop index steps over the inserted newline.
             for (int i = 0; i < text.Length; i++)
             {
                 tempString += text[i];
                 if (text[i] == ' ')
                     temp = i+1;
+                if (text[i] == '\n')
+                    tempString = "";
 
                 if (Control.Font.MeasureString(tempString).X * textSize> maxLength)
                 {
+                    if (temp <= i + 1 - tempString.Length)
+                        temp = i;
                     text = text.Insert(temp, "\n");
-                    tempString = "";
+                    tempString = text.Substring(temp + 1, i + 1 - temp);
+                    i++;
                 }
             }
 

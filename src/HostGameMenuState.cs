@@ -307,7 +307,7 @@ namespace ProjectSandGame
             catch (PeerToPeerException exception)
             {
                 ourGame.DropdownMenuState.LastSelectedIndex = -1;
-                ourGame.DialogMenuState.SetValues(new Vector2(0.25f, 0.25f), string.Format("{0}\n{1}", exception.Message, exception.InnerException.Message), "Warning!", DialogMenuTypes.OK);
+                ourGame.DialogMenuState.SetValues(new Vector2(0.25f, 0.25f), string.Format("{0}\n{1}", exception.Message, exception.InnerException?.Message), "Warning!", DialogMenuTypes.OK);
                 latestDialogType = LatestDialogType.Warning;
                 gameManager.PushState(ourGame.DialogMenuState.Value);
             }

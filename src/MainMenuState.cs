@@ -172,9 +172,7 @@ namespace ProjectSandGame
             controls[(int)Controls.DownButton3].OriginalPosition = controls[(int)Controls.DownButton3].Position = new Vector2(0.6f, verticalPath * 0.9f);
             controls[(int)Controls.DownButton3].Size = new Vector2(0.1f / Settings.AspectRatio, 0.025f);
 
-            // Uses -0.02, whereas the constructor uses -0.03, so the exit button's offset differs
-            // after a reset.
-            controls[(int)Controls.ExitButton].OriginalPosition = controls[(int)Controls.ExitButton].Position = new Vector2(0.809100f, -verticalPath * 0.02f);
+            controls[(int)Controls.ExitButton].OriginalPosition = controls[(int)Controls.ExitButton].Position = new Vector2(0.809100f, -verticalPath * 0.03f);
             controls[(int)Controls.ExitButton].Size = new Vector2(1.06f * verticalPath / Settings.AspectRatio, 1.06f * verticalPath);
 
             controls[(int)Controls.UpPanel].OriginalPosition = controls[(int)Controls.UpPanel].Position = new Vector2(0.1f, 0.0f);

@@ -118,7 +118,8 @@ namespace ProjectSandGame
             GraphicsDeviceMananger.ApplyChanges();
             // The new size is persisted, so the next launch opens at it.
             Settings.SaveSettings();
-            // A new SpriteBatch is bound to the reset device.
+            // A new SpriteBatch is bound to the reset device; the old one is released.
+            SpriteBatch.Dispose();
             SpriteBatch = new SpriteBatch(GraphicsDevice);
         }
 

@@ -38,7 +38,7 @@ namespace ProjectSandGame.Connections
 
         private void UpdateResolver()
         {            
-            string errorMessage;
+            string errorMessage = null;
             // Starts empty so the count check below still works when Resolve throws.
             var records = new PeerNameRecordCollection();
             var peerName = new PeerName(this.classifier, PeerNameType.Unsecured);
@@ -49,14 +49,14 @@ namespace ProjectSandGame.Connections
             }
             catch (PeerToPeerException ex)
             {
-                errorMessage = string.Format("{0}\n{1}", ex.Message, ex.InnerException.Message);
+                errorMessage = string.Format("{0}\n{1}", ex.Message, ex.InnerException?.Message);
             }
 
-            // This overwrites the exception message set above, since a failed lookup leaves the
-            // collection empty.
+            // A failed lookup leaves the collection empty and keeps the exception message set
+            // above.
             if (records.Count == 0)
             {
-                errorMessage = "There are no hosts available!";                
+                errorMessage ??= "There are no hosts available!";                
             }
             else
             {

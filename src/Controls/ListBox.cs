@@ -105,8 +105,8 @@ namespace ProjectSandGame.Controls
 
                 SelectedIndex += addIndex;
 
-                while (SelectedIndex < 0) SelectedIndex += text.Length;
-                while (SelectedIndex >= text.Length) SelectedIndex -= text.Length;
+                while (text.Length > 0 && SelectedIndex < 0) SelectedIndex += text.Length;
+                while (text.Length > 0 && SelectedIndex >= text.Length) SelectedIndex -= text.Length;
 
                 numberOfStringsToDraw = (int)(tempSpace.Height / stringHeight);
 
@@ -151,11 +151,11 @@ namespace ProjectSandGame.Controls
             else
                 spriteBatch.Draw(selectedTexture, selectedRectangle, Color.White * Opacity);
 
-            for (int i = SelectedIndex, numberOfDrawnStrings = 0; numberOfDrawnStrings < numberOfStringsToDraw; i++)
+            for (int i = SelectedIndex, numberOfDrawnStrings = 0; numberOfDrawnStrings < numberOfStringsToDraw && text.Length > 0; i++)
             {
                 if (i >= text.Length) i = 0;
 
-                float opacity = 1f - ((float)numberOfDrawnStrings / (float)(numberOfStringsToDraw - 1));
+                float opacity = 1f - ((float)numberOfDrawnStrings / (float)Math.Max(numberOfStringsToDraw - 1, 1));
 
                 spriteBatch.DrawString(font, text[i], tempPosition, Color.White * Opacity * opacity, 0, origin, textSize * FontSize, SpriteEffects.None, 0);
                 tempPosition.Y += stringHeight;

@@ -286,13 +286,16 @@ namespace ProjectSandGame.Controls
                     this.Text = this.text.Remove(this.selectionFirstIndex, Math.Abs(this.selectionFirstIndex - this.selectionSecondIndex));
                     this.OnClicked(this.selectionOrigin);
 
-                    // Typing over a selection replaces the range; this path skips the width and
-                    // length limits checked below.
-                    this.Text = this.text.Insert(this.selectionFirstIndex, result);
+                    // Typing over a selection replaces the range, within the width and length limits
+                    // checked below.
+                    baby = this.text.Insert(this.selectionFirstIndex, result);
+                    if (font.MeasureString(baby).X * textSize * FontSize < this.tempSpace.Width - (this.offset.X * 2) && baby.Length <= this.maxCharacters)
+                    {
+                        this.Text = baby;
 
-                    // Cursor moves one place past the start no matter how long the inserted string
-                    // was.
-                    this.OnClicked(new Vector2(this.GetXCoordinateFromIndex((this.selectionFirstIndex + 1)), this.selectionOrigin.Y));
+                        // Cursor moves past the inserted characters.
+                        this.OnClicked(new Vector2(this.GetXCoordinateFromIndex((this.selectionFirstIndex + result.Length)), this.selectionOrigin.Y));
+                    }
                     // Cleared so the Cursor branch below does not insert the same characters a
                     // second time.
                     containsValue = false;
@@ -388,12 +391,12 @@ namespace ProjectSandGame.Controls
         }
 
         /// <summary>
-        /// Measures the real text, not the masked text; the index must be between 0 and the text
-        /// length.
+        /// Measures the text as drawn, masked when ShowHidden is set; the index must be between 0
+        /// and the text length.
         /// </summary>
         private float GetXCoordinateFromIndex(int index)
         {
-            string text = this.text.Substring(0, index);
+            string text = this.Text.Substring(0, index);
             var xcoord = this.tempPosition.X + font.MeasureString(text).X * textSize * FontSize;
             return xcoord;
         }
@@ -428,7 +431,7 @@ namespace ProjectSandGame.Controls
                 else
                 {
                     // Numbers [0, 9]
-                    if(char.IsDigit(keys[i].ToString()[1]) && !keys.Contains(Keys.LeftShift))
+                    if(keys[i].ToString()[0] == 'D' && char.IsDigit(keys[i].ToString()[1]) && !keys.Contains(Keys.LeftShift))
                     {
                         if((keysUsage[keys[i]] == 0) || (keysUsage[keys[i]] > 0.5f))
                         {
@@ -463,7 +466,7 @@ namespace ProjectSandGame.Controls
                     }
 
                     // Dot .
-                    if (keys[i] == Keys.OemPeriod && ((keysUsage[keys[i]] == 0) || (keysUsage[keys[i]] > 0.5f)))
+                    if (keys[i] == Keys.OemPeriod && !keys.Contains(Keys.LeftShift) && ((keysUsage[keys[i]] == 0) || (keysUsage[keys[i]] > 0.5f)))
                     {
                         result += '.';
                         containsValue = true;

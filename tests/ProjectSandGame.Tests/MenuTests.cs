@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -49,8 +50,11 @@ namespace ProjectSandGame.Tests
             {
                 Control[] c = OpenConnect(d);
                 d.Click(c[2]); d.Type("neo");
-                d.Click(c[4]); d.Type("pw");
-                Assert.Equal("**", ((TextBox)c[4]).Text);
+                d.Click(c[4]); d.Type("iiii");
+                Assert.Equal("****", ((TextBox)c[4]).Text);
+                d.Tap(Keys.Left); d.Type("m"); // the cursor steps over the masked text
+                ((TextBox)c[4]).ShowHidden = false;
+                Assert.Equal("iiimi", ((TextBox)c[4]).Text);
                 d.Click(c[5]);
                 Assert.False(((CheckBox)c[5]).isChecked);
                 d.Click(c[6]);
@@ -99,6 +103,9 @@ namespace ProjectSandGame.Tests
                 d.Lift();
                 d.Type("x");
                 Assert.Equal("x", box.Text);
+                d.Hold(Keys.LeftShift); d.Tap(Keys.OemPeriod); d.Release(Keys.LeftShift);
+                d.Tap(Keys.OemPeriod);
+                Assert.Equal("x:.", box.Text);
             }
         }
 
@@ -142,6 +149,12 @@ namespace ProjectSandGame.Tests
                 d.Settle(d.Game.MainMenuState);
                 Assert.Equal(2, d.Game.DropdownMenuState.LastSelectedIndex);
                 Assert.True(d.Until(() => m[2].Opacity == 0 && m[7].Opacity == 0));
+
+                // An empty list turns and draws.
+                d.Game.DropdownMenuState.SetValues(new Vector2(0.4f, 0.1f), new Vector2(0.2f, 0.15f), new string[0], 0.6f, 0);
+                d.Manager.PushState(d.Game.DropdownMenuState.Value);
+                d.Settle(d.Game.DropdownMenuState);
+                d.Tap(Keys.Down);
             }
         }
 
@@ -170,6 +183,16 @@ namespace ProjectSandGame.Tests
                 d.Settle(d.Game.MainMenuState);
                 Assert.Equal(DialogOptions.No, d.Game.DialogMenuState.LastSelectedOption);
                 Assert.False(d.Game.DialogMenuState.Value.Visible);
+
+                // A long message wraps at its spaces, a word longer than a line is cut, and the
+                // message's own newline ends a line.
+                string message = "A warning\n" + new string('x', 150) + " " + string.Join(" ", Enumerable.Repeat("connection", 12));
+                d.Game.DialogMenuState.SetValues(new Vector2(0.25f, 0.25f), message, "Warning!", DialogMenuTypes.OK);
+                string wrapped = ((Label)Driver.Controls(d.Game.DialogMenuState.Value)[2]).Text;
+                Assert.StartsWith("A warning\n", wrapped);
+                Assert.Equal(message.Replace("\n", ""), wrapped.Replace("\n", ""));
+                foreach (string line in wrapped.Split('\n'))
+                    Assert.True(Control.Font.MeasureString(line).X * 0.5f <= 0.26f * Settings.WindowWidth, line);
             }
         }
 
