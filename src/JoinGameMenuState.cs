@@ -13,7 +13,7 @@ using ProjectSandGame.Connections;
 
 namespace ProjectSandGame
 {
-    public sealed class JoinGameMenuState : BaseGameState, IJoniGameMenuState
+    public sealed class JoinGameMenuState : BaseGameState, IJoinGameMenuState
     {
         private Host[] hosts;
         public Host[] Hosts { get { return hosts; } private set { hosts = value; } }
@@ -54,8 +54,8 @@ namespace ProjectSandGame
         public JoinGameMenuState(Microsoft.Xna.Framework.Game game)
             : base(game)
         {
-            // Other states can find this one through the game services as IJoniGameMenuState.
-            game.Services.AddService(typeof(IJoniGameMenuState), this);
+            // Other states can find this one through the game services as IJoinGameMenuState.
+            game.Services.AddService(typeof(IJoinGameMenuState), this);
 
             peerResolver = new PeerResolver(ConnectionManager.Classifier, OnResolved);
             menuState = MenuState.Start;

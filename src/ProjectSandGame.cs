@@ -23,7 +23,7 @@ namespace ProjectSandGame
         public IDropdownMenuState DropdownMenuState;
         public IMainMenuState MainMenuState;
         public IHostGameMenuState HostGameMenuState;
-        public IJoniGameMenuState JoinGameMenuState;
+        public IJoinGameMenuState JoinGameMenuState;
         public IRendererState RendererState;
         public IDialogMenuState DialogMenuState;
         public IConnectMenuState ConnectMenuState;

@@ -11,7 +11,7 @@ namespace ProjectSandGame {
     /// <summary>
     /// Callers check IsJoining and then read ChosenHost from the listed Hosts.
     /// </summary>
-    public interface IJoniGameMenuState : IGameState {
+    public interface IJoinGameMenuState : IGameState {
         /// <summary>
         /// Has the host selected a host to join into a game
         /// </summary>
