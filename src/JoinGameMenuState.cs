@@ -310,7 +310,7 @@ namespace ProjectSandGame
                         Hosts = Host.SortAccordingToHostUsername(Hosts);
                         break;
                     case ("Arena Name"):
-                        Hosts = Host.SortAccordingToArenaNameName(Hosts);
+                        Hosts = Host.SortAccordingToArenaName(Hosts);
                         break;
                 }
 
@@ -393,9 +393,9 @@ namespace ProjectSandGame
         private void PopulateCells()
         {
             // Only the last page can be partly filled; every other page shows all four cells.
-            int pages = (currentPage == totalPages ? lastPageCells : 4);
+            int cells = (currentPage == totalPages ? lastPageCells : 4);
 
-            for (int i = 0; i < pages; i++)
+            for (int i = 0; i < cells; i++)
             {
                 ((PictureBox)controls[12 + i * 6]).Colormap = ourGame.arenaPosters[hosts[i + (currentPage - 1) * 4].ArenaName];
                 controls[12 + i * 6].Show(AnimationProperties.TotalAnimationLength);

@@ -32,7 +32,7 @@ namespace ProjectSandGame
         #region properties
 
         private GraphicsDeviceManager graphicsDeviceManager;
-        public GraphicsDeviceManager GraphicsDeviceMananger { get { return this.graphicsDeviceManager; } private set { this.graphicsDeviceManager = value; } }         //Used to set up resolution and full-screen mode
+        public GraphicsDeviceManager GraphicsDeviceManager { get { return this.graphicsDeviceManager; } private set { this.graphicsDeviceManager = value; } }         //Used to set up resolution and full-screen mode
 
         private SpriteBatch spriteBatch;
         public SpriteBatch SpriteBatch { get { return this.spriteBatch; } private set { this.spriteBatch = value; } }                                                   //Used for 2D work
@@ -55,11 +55,11 @@ namespace ProjectSandGame
         {
             //Set up the screen
             Settings.Initialize();
-            GraphicsDeviceMananger = new GraphicsDeviceManager(this);
-            GraphicsDeviceMananger.GraphicsProfile = Settings.GraphicsProfile;
-            GraphicsDeviceMananger.PreferredBackBufferWidth = Settings.WindowWidth;
-            GraphicsDeviceMananger.PreferredBackBufferHeight = Settings.WindowHeight;
-            GraphicsDeviceMananger.IsFullScreen = Settings.fullScreen;
+            GraphicsDeviceManager = new GraphicsDeviceManager(this);
+            GraphicsDeviceManager.GraphicsProfile = Settings.GraphicsProfile;
+            GraphicsDeviceManager.PreferredBackBufferWidth = Settings.WindowWidth;
+            GraphicsDeviceManager.PreferredBackBufferHeight = Settings.WindowHeight;
+            GraphicsDeviceManager.IsFullScreen = Settings.fullScreen;
             Window.AllowUserResizing = true;
             // Resizing keeps Settings.AspectRatio; the handler picks which dimension the user
             // changed.
@@ -87,23 +87,23 @@ namespace ProjectSandGame
             // accepts the size as it is, without forcing the ratio.
             if (System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Width == width && !Settings.fullScreen)
             {
-                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceMananger.PreferredBackBufferWidth = Settings.WindowWidth = width;
-                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceMananger.PreferredBackBufferHeight = Settings.WindowHeight = height;
+                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceManager.PreferredBackBufferWidth = Settings.WindowWidth = width;
+                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceManager.PreferredBackBufferHeight = Settings.WindowHeight = height;
             }
             else if (Window.ClientBounds.Width == Settings.WindowWidth)
             {
-                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceMananger.PreferredBackBufferWidth = Settings.WindowWidth = (int)(height * Settings.AspectRatio);
-                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceMananger.PreferredBackBufferHeight = Settings.WindowHeight = height;
+                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceManager.PreferredBackBufferWidth = Settings.WindowWidth = (int)(height * Settings.AspectRatio);
+                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceManager.PreferredBackBufferHeight = Settings.WindowHeight = height;
             }
             else if (Window.ClientBounds.Height == Settings.WindowHeight)
             {
-                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceMananger.PreferredBackBufferWidth = Settings.WindowWidth = width;
-                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceMananger.PreferredBackBufferHeight = Settings.WindowHeight = (int)(width / Settings.AspectRatio);
+                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceManager.PreferredBackBufferWidth = Settings.WindowWidth = width;
+                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceManager.PreferredBackBufferHeight = Settings.WindowHeight = (int)(width / Settings.AspectRatio);
             }
             else
             {
-                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceMananger.PreferredBackBufferWidth = Settings.WindowWidth = width;
-                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceMananger.PreferredBackBufferHeight = Settings.WindowHeight = (int)(width / Settings.AspectRatio);
+                GraphicsDevice.PresentationParameters.BackBufferWidth = GraphicsDeviceManager.PreferredBackBufferWidth = Settings.WindowWidth = width;
+                GraphicsDevice.PresentationParameters.BackBufferHeight = GraphicsDeviceManager.PreferredBackBufferHeight = Settings.WindowHeight = (int)(width / Settings.AspectRatio);
             }
             try
             {
@@ -115,7 +115,7 @@ namespace ProjectSandGame
             {
                 System.Windows.Forms.MessageBox.Show(exc.Message, exc.Source);
             }
-            GraphicsDeviceMananger.ApplyChanges();
+            GraphicsDeviceManager.ApplyChanges();
             // The new size is persisted, so the next launch opens at it.
             Settings.SaveSettings();
             // A new SpriteBatch is bound to the reset device; the old one is released.

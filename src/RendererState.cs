@@ -47,12 +47,12 @@ namespace ProjectSandGame
             // controls[0] stays null.
             try { controls[0] = new _3DRender(game, 960, 540) { UseFullDeferredShading = Settings.UseFullDeferredShading }; controls[0].Hide(0); }
             catch(ArgumentException e) { System.Windows.Forms.MessageBox.Show(e.ToString()); }
-            float logoPictureBoxHeight = .1f;
-            float logoPictureBoxWidth = logoPictureBoxHeight * Settings.AspectRatio;
+            float loadingWidth = .1f;
+            float loadingHeight = loadingWidth * Settings.AspectRatio;
             controls[1] = new PictureBox(Game, new Vector2(0), new Vector2(1), "MainMenuPicture-768x1280"); controls[1].Hide(0);
-            // The animation box's height uses the logo width, so it stays square in pixels under
-            // the window's aspect ratio.
-            controls[2] = new AnimationBox(Game, new Vector2(0.8f,0.88f - logoPictureBoxWidth), new Vector2(logoPictureBoxHeight,logoPictureBoxWidth),8,1,20,"LoadingCircle", BlendState.Additive); controls[2].Hide(0);
+            // The animation box's height is its width times the aspect ratio, so it stays square
+            // in pixels under the window's aspect ratio.
+            controls[2] = new AnimationBox(Game, new Vector2(0.8f,0.88f - loadingHeight), new Vector2(loadingWidth,loadingHeight),8,1,20,"LoadingCircle", BlendState.Additive); controls[2].Hide(0);
 
             camera = (ICamera)game.Services.GetService(typeof(ICamera));
 

@@ -125,7 +125,7 @@ namespace ProjectSandGame.Connections
             return hosts;
         }
         //Sort hosts according to arena name
-        public static Host[] SortAccordingToArenaNameName(Host[] hosts)
+        public static Host[] SortAccordingToArenaName(Host[] hosts)
         {
             // bubble sorting
             bool noChanges;

@@ -270,7 +270,7 @@ namespace ProjectSandGame.Controls
             string result;
             bool containsValue = this.GetStringFromKeys(keys, keysUsage, out result);
 
-            string baby;
+            string candidateText;
 
             if (this.selectionState == SelectionState.Selected)
             {
@@ -288,10 +288,10 @@ namespace ProjectSandGame.Controls
 
                     // Typing over a selection replaces the range, within the width and length limits
                     // checked below.
-                    baby = this.text.Insert(this.selectionFirstIndex, result);
-                    if (font.MeasureString(baby).X * textSize * FontSize < this.tempSpace.Width - (this.offset.X * 2) && baby.Length <= this.maxCharacters)
+                    candidateText = this.text.Insert(this.selectionFirstIndex, result);
+                    if (font.MeasureString(candidateText).X * textSize * FontSize < this.tempSpace.Width - (this.offset.X * 2) && candidateText.Length <= this.maxCharacters)
                     {
-                        this.Text = baby;
+                        this.Text = candidateText;
 
                         // Cursor moves past the inserted characters.
                         this.OnClicked(new Vector2(this.GetXCoordinateFromIndex((this.selectionFirstIndex + result.Length)), this.selectionOrigin.Y));
@@ -344,14 +344,14 @@ namespace ProjectSandGame.Controls
                     if (containsValue)
                     {
                         // Candidate text with the typed characters inserted at the cursor.
-                        baby = this.text.Substring(0, this.selectionFirstIndex) + result +
+                        candidateText = this.text.Substring(0, this.selectionFirstIndex) + result +
                             text.Substring(this.selectionFirstIndex, text.Length - this.selectionFirstIndex);
 
                         // Inserted only if it still fits inside the padded width and the character
                         // limit; otherwise the keys are dropped.
-                        if (font.MeasureString(baby).X * textSize * FontSize < this.tempSpace.Width - (this.offset.X * 2) && baby.Length <= this.maxCharacters)
+                        if (font.MeasureString(candidateText).X * textSize * FontSize < this.tempSpace.Width - (this.offset.X * 2) && candidateText.Length <= this.maxCharacters)
                         {
-                            this.Text = baby;
+                            this.Text = candidateText;
                             this.OnClicked(new Vector2(this.GetXCoordinateFromIndex((this.selectionFirstIndex + result.Length)), this.selectionOrigin.Y));
                         }
                     }

@@ -79,15 +79,15 @@ namespace ProjectSandGame.Units
 
             //Create objects
             Vector3 location = Vector3.Backward * 2.5f;
-            float mass = 0.115f;
+            float ballRadius = 0.115f;
             //Unit's body
             objectIndex = renderer.AddStaticObjectAndGetIndex(
                 "PlayerUnit",
                 location,
                 Matrix.Identity,
                 1);
-            playerUnitObject = new PlayerUnitObject(location, mass);
-            sphereObject = new SphereObject(location, mass);
+            playerUnitObject = new PlayerUnitObject(location, ballRadius);
+            sphereObject = new SphereObject(location, ballRadius);
             // Five projectile slots; null slots are unused and skipped in Update.
             projectiles = new ProjectileObject[5];
 

@@ -143,13 +143,13 @@ namespace ProjectSandGame.Units
 			// looking straight up gives 90.
 			currentVerticalDegrees = MathHelper.ToDegrees((float)Math.Acos(Vector3.Dot(groundNormal, -camera.Direction))) - 90;
 			
-			float upF = cameraPitch + currentVerticalDegrees;
+			float totalPitch = cameraPitch + currentVerticalDegrees;
 			// Clamps the total pitch to the range -69 to 89 degrees so the view never flips over
 			// the pole.
-			if (upF > 89)
-				cameraPitch    -= (upF - 89);
-			if (upF < -69)
-				cameraPitch    -= (upF + 69);
+			if (totalPitch > 89)
+				cameraPitch    -= (totalPitch - 89);
+			if (totalPitch < -69)
+				cameraPitch    -= (totalPitch + 69);
 		}
 		
 		#endregion
@@ -252,8 +252,8 @@ namespace ProjectSandGame.Units
 				striveToLeft = rnd.Next(2) < 1;
 			
 			// Ticks are 100 ns, so dividing by 10,000,000 gives seconds.
-			float timeASecond = (gameTime.ElapsedGameTime.Ticks / 10000000f);
-			float normalChangeAmt = timeASecond / (maxChangeTime * changeFactor);
+			float elapsedSeconds = (gameTime.ElapsedGameTime.Ticks / 10000000f);
+			float normalChangeAmt = elapsedSeconds / (maxChangeTime * changeFactor);
 			currentLerpAmount += normalChangeAmt;
 			
 			currentLerpAmount = MathHelper.Clamp (currentLerpAmount, 0, 1f);

@@ -86,7 +86,7 @@ namespace ProjectSandGame.Tests
             hosts = Host.GetFromPeerNameRecordCollection(Records(5000,
                 "HostUsername:cat;ArenaName:B;GameType:Y;", "HostUsername:ann;ArenaName:C;GameType:X;", "HostUsername:bob;ArenaName:A;GameType:Z;"));
             Assert.Equal(new[] { "ann", "bob", "cat" }, Host.SortAccordingToHostUsername(hosts).Select(h => h.HostUsername));
-            Assert.Equal(new[] { "A", "B", "C" }, Host.SortAccordingToArenaNameName(hosts).Select(h => h.ArenaName));
+            Assert.Equal(new[] { "A", "B", "C" }, Host.SortAccordingToArenaName(hosts).Select(h => h.ArenaName));
             Assert.Equal(new[] { "X", "Y", "Z" }, Host.SortAccordingToGameType(hosts).Select(h => h.GameType));
         }
 
