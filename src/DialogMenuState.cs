@@ -147,13 +147,13 @@ namespace ProjectSandGame
             Vector2 correction = Vector2.Zero;
 
             if (controls[0].TempSpace.X < 0)
-                correction += new Vector2((float)(-controls[0].TempSpace.X) / (float)Settings.WindowWidth, 0);
+                correction += new Vector2((float)(-controls[0].TempSpace.X) / Settings.WindowWidth, 0);
             if (controls[0].TempSpace.Y < 0)
-                correction += new Vector2(0, (float)(-controls[0].TempSpace.Y) / (float)Settings.WindowHeight);
+                correction += new Vector2(0, (float)(-controls[0].TempSpace.Y) / Settings.WindowHeight);
             if (controls[0].TempSpace.X + controls[0].TempSpace.Width > Settings.WindowWidth)
-                correction += new Vector2((float)(Settings.WindowWidth - (controls[0].TempSpace.X + controls[0].TempSpace.Width)) / (float)Settings.WindowWidth, 0);
+                correction += new Vector2((float)(Settings.WindowWidth - (controls[0].TempSpace.X + controls[0].TempSpace.Width)) / Settings.WindowWidth, 0);
             if (controls[0].TempSpace.Y + controls[0].TempSpace.Height > Settings.WindowHeight)
-                correction += new Vector2(0, (float)(Settings.WindowHeight - (controls[0].TempSpace.Y + controls[0].TempSpace.Height)) / (float)Settings.WindowHeight);
+                correction += new Vector2(0, (float)(Settings.WindowHeight - (controls[0].TempSpace.Y + controls[0].TempSpace.Height)) / Settings.WindowHeight);
 
             base.DriftAllControls(correction);
 

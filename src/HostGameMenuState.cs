@@ -289,7 +289,7 @@ namespace ProjectSandGame
         private void OnStartHostingClicked(object sender, EventArgs e)
         {
             Registration = new PeerNameRegistration(ourGame.ConnectionManager.MyPeerName, ConnectionManager.MyFreePort, Cloud.Global);
-            Registration.Comment = ProjectSandGame.GameVersion.ToString();
+            Registration.Comment = ProjectSandGame.GameVersion;
 
             string myData = string.Format("HostUsername:{0};ArenaName:{1};GameType:{2};", ourGame.ConnectMenuState.GetUser(), SelectedArena, SelectedGameType);
 

@@ -55,25 +55,24 @@ namespace ProjectSandGame.Connections
         public static Host[] GetFromPeerNameRecordCollection(PeerNameRecordCollection collection, string[] filters)
         {
             var u = new UnicodeEncoding();
-            // This is the same collection, not a copy, so removals change the caller's collection.
-            var nrc = collection;
+            // Removals change the caller's collection, since no copy is made.
             // remove non-matching results from the collection
             for (int i = 0; i < filters.Length; i++)
             {
                 // j is advanced only when the record is kept, because Remove shifts the following
                 // items down.
-                for (int j = 0; j < nrc.Count; )
+                for (int j = 0; j < collection.Count; )
                 {
-                    string byteString = u.GetString(nrc[j].Data);
+                    string byteString = u.GetString(collection[j].Data);
                     // A filter is a plain substring match on the whole data text, and a record
                     // must contain every filter to remain.
                     if (!byteString.Contains(filters[i]))
-                        nrc.Remove(nrc[j]);
+                        collection.Remove(collection[j]);
                     else
                         j++;
                 }
             }
-            return GetFromPeerNameRecordCollection(nrc);
+            return GetFromPeerNameRecordCollection(collection);
         }
 
         //Sort hosts accroding to game type

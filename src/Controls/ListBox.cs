@@ -155,7 +155,7 @@ namespace ProjectSandGame.Controls
             {
                 if (i >= text.Length) i = 0;
 
-                float opacity = 1f - ((float)numberOfDrawnStrings / (float)Math.Max(numberOfStringsToDraw - 1, 1));
+                float opacity = 1f - ((float)numberOfDrawnStrings / Math.Max(numberOfStringsToDraw - 1, 1));
 
                 spriteBatch.DrawString(font, text[i], tempPosition, Color.White * Opacity * opacity, 0, origin, textSize * FontSize, SpriteEffects.None, 0);
                 tempPosition.Y += stringHeight;

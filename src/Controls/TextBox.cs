@@ -114,8 +114,7 @@ namespace ProjectSandGame.Controls
         {
             if(this.ControlEnabled)
             {
-                // Ticks are 100 ns, so dividing by ten million gives seconds.
-                this.cursorTime += gameTime.ElapsedGameTime.Ticks / 10000000f;
+                this.cursorTime += gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                 if (this.cursorTime > 1f)
                     this.cursorTime = 0f;
 

@@ -74,7 +74,7 @@ namespace ProjectSandGame.Units
                                 effect.EnableDefaultLighting();
                                 effect.PreferPerPixelLighting = true;
                                 effect.World = transforms[mesh.ParentBone.Index] *
-                                    Matrix.CreateTranslation(new Vector3(1.0f, 1.0f, 1.0f) / 2) * worldMatrix;
+                                    Matrix.CreateTranslation(Vector3.One / 2) * worldMatrix;
                                 effect.View = camera.View;
                                 effect.Projection = camera.Projection;
                             }

@@ -251,8 +251,7 @@ namespace ProjectSandGame.Units
 			}else
 				striveToLeft = rnd.Next(2) < 1;
 			
-			// Ticks are 100 ns, so dividing by 10,000,000 gives seconds.
-			float elapsedSeconds = (gameTime.ElapsedGameTime.Ticks / 10000000f);
+			float elapsedSeconds = gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 			float normalChangeAmt = elapsedSeconds / (maxChangeTime * changeFactor);
 			currentLerpAmount += normalChangeAmt;
 			
@@ -310,7 +309,6 @@ namespace ProjectSandGame.Units
 				}
 				
 				
-				ProjectileObject projectile;
 				// Projectile slots map to renderer physics objects offset by 2; the collision
 				// handler clears both at the same index.
 				renderer.PhysicsObjects[2 + projectileIndex] = (projectiles[projectileIndex] =
@@ -318,9 +316,7 @@ namespace ProjectSandGame.Units
 					0.01f)
 				);
 				
-				projectile = projectiles[projectileIndex];
-				
-				projectile.CollisionEvents = (ProjectileCollisionEventHandler)Delegate.Combine (projectile.CollisionEvents, new ProjectileCollisionEventHandler(OnProjectileCollision));
+				projectiles[projectileIndex].CollisionEvents += OnProjectileCollision;
 			}
 		}
 		
