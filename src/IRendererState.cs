@@ -6,11 +6,9 @@ using ProjectSandGame.Controls;
 using System.ServiceModel;
 using ProjectSandGame.Connections;
 using System.Collections.Generic;
-#region Added for Input Handling
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 using ProjectSandLibrary.Controls;
-#endregion
 
 namespace ProjectSandGame {
     public interface IRendererState : IGameState {

@@ -65,7 +65,7 @@ namespace ProjectSandGame
             // changed.
             Window.ClientSizeChanged += new System.EventHandler<System.EventArgs>(Window_ClientSizeChanged);
 
-            Content.RootDirectory = "Content";  //taka folder, w którym bêdziemy przechowywaæ wszystkie modele/tekstury (ca³¹ zawartoœæ)
+            Content.RootDirectory = "Content";  //taka folder, w którym będziemy przechowywać wszystkie modele/tekstury (całą zawartość)
 
             //input Initialize
             input = new InputHandler(this);
