@@ -207,13 +207,13 @@ namespace ProjectSandGame.Units
 			
 			if (sphereObject.Body.CollisionSkin.Collisions.Count > 0)
 			{
-				foreach (CollisionInfo i in sphereObject.Body.CollisionSkin.Collisions)
+				foreach (CollisionInfo collision in sphereObject.Body.CollisionSkin.Collisions)
 				{
 					// Curved surfaces are recognised by name; the first matching contact defines
 					// "up".
-					if (i.SkinInfo.Skin1.name.Contains ("_Curved"))
+					if (collision.SkinInfo.Skin1.name.Contains ("_Curved"))
 					{
-						newGroundNormal = i.DirToBody0;
+						newGroundNormal = collision.DirToBody0;
 						newGroundNormal.Normalize();
 
 						IsOnCurvedSurface = true;
